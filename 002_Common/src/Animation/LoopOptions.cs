@@ -1,0 +1,13 @@
+namespace Common.Animation
+{
+    /// <summary>
+    /// Enum for animation loop options
+    /// </summary>
+    public enum LoopOptions
+    {
+        LoopOnce,
+        LoopInfinite,
+        LoopFixedAmount,
+        NoPlayBack
+    }
+}
