@@ -7,12 +7,9 @@ namespace Flou
     using Microsoft.Xna.Framework.GamerServices;
     using Microsoft.Xna.Framework.Graphics;
     using Microsoft.Xna.Framework.Input;
-    using Microsoft.Phone.Shell;
     using Microsoft.Phone.Tasks;
     using Flou.Storymode;
     using Microsoft.Xna.Framework.Input.Touch;
-    using Flou.Storymode.Menu;
-    using Flou.ThirdMode;
 
     public enum GameStage { ElsanixSplash, FlouSplash, MainMenu, StoryMenu, Asteroid, Runner, Thirdmode }
     public enum GameType { Runner, Asteroid, Build };

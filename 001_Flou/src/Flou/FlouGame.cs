@@ -101,7 +101,7 @@ namespace Flou
                 NetworkInterface.GetIsNetworkAvailable();
         }
 
-        protected override void OnExiting(Object sender, EventArgs args)
+        protected override void OnExiting(Object sender, ExitingEventArgs args)
         {
             base.OnExiting(sender, args);
 
@@ -128,7 +128,7 @@ namespace Flou
             spriteBatch.End();
             GraphicsDevice.Present();
 
-            _backgroundSE = Content.Load<SoundEffect>(@"music\menu");
+            _backgroundSE = Content.Load<SoundEffect>(@"Music\menu");
 
             runnerGame = new Runner() { GameType = Flou.GameType.Runner };
             asteroidGame = new AsteroidGame() { GameType = Flou.GameType.Asteroid };
@@ -181,7 +181,7 @@ namespace Flou
             if (GamePad.GetState(PlayerIndex.One).Buttons.Back == ButtonState.Pressed
                 && (_currentGamepart == null || !_currentGamepart.HandlesBackButton))
             {
-                if ((_currentStage == GameStage.Zero || _currentStage == GameStage.FlouSplash || _currentStage == GameStage.MainMenu))
+                if ((_currentStage == GameStage.ElsanixSplash || _currentStage == GameStage.FlouSplash || _currentStage == GameStage.MainMenu))
                 {
                     Exit();
                 }
@@ -251,7 +251,7 @@ namespace Flou
                 _pauseMenu.Restart();
             }
 
-            if (_currentStage == GameStage.Zero || _currentStage == GameStage.FlouSplash)
+            if (_currentStage == GameStage.ElsanixSplash || _currentStage == GameStage.FlouSplash)
             {
                 _currentStage = GameStage.MainMenu;
                 _currentGamepart = _mainMenu;
@@ -375,7 +375,7 @@ namespace Flou
             Flou.SoundController.Current.PlayBackgroundMusic(_backgroundSE);
         }
 
-        public void GotoMainMenuAndShowLeaderboard(Mogade.SavedScore data, GameType gametype)
+        public void GotoMainMenuAndShowLeaderboard(global::Mogade.SavedScore data, GameType gametype)
         {
             _mainMenu.ShowLeaderboard(gametype);
             GotoMainMenu();

@@ -7,7 +7,6 @@ namespace Flou
     using Microsoft.Xna.Framework.GamerServices;
     using Microsoft.Xna.Framework.Graphics;
     using Microsoft.Xna.Framework.Input;
-    using Microsoft.Phone.Shell;
     
     public static class PrimitiveHelper
     {

@@ -13,10 +13,8 @@ using Microsoft.Xna.Framework.Input.Touch;
 using System.Collections.Generic;
 using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.Audio;
-using Microsoft.Phone.Net.NetworkInformation;
 
 using Common.Animation;
-using FullFlou;
 
 namespace FlouRunner
 {
@@ -168,7 +166,7 @@ namespace FlouRunner
                 Animation a = new Animation(buildingTex, buildingRects.Length);
                 a.RectangleList = buildingRects;
                 a.Location = new Vector2();
-                a.LoopOptions = LoopOptions.Off;
+                a.LoopOptions = LoopOptions.NoPlayBack;
                 
                 a.CurrentFrame = i % (buildingRects.Length);
                 buildingPositions.Add(0);
@@ -195,7 +193,7 @@ namespace FlouRunner
             for (int i = 0; i < _grassAmount; i++)
             {
                 Animation a = new Animation(grassTex, 14);
-                a.LoopOptions = LoopOptions.Off;
+                a.LoopOptions = LoopOptions.NoPlayBack;
                 a.RectangleList = grassRects;
 
 
@@ -226,7 +224,7 @@ namespace FlouRunner
                 // clouds may overlap.
                 randomizeCloud(a, (i) * 300);
 
-                a.LoopOptions = LoopOptions.Off;
+                a.LoopOptions = LoopOptions.NoPlayBack;
                 a.RectangleList = cloudRects;
 
                 cloudPositions.Add((int)a.Location.X);

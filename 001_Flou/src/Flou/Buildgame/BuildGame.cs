@@ -1,5 +1,4 @@
 using Common.Easing;
-using FlouRunner.Sprites;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.Graphics;
@@ -244,7 +243,7 @@ namespace Flou.Buildgame
                 {
                     var touch = touchHistory[touchHistory.Count - 1];
                     var dif = (touch - point).Length();
-                    _particleEngine.spawn(touch, point, (int)(dif / 2), 3, 3, 0, -2, -2, 4, 4);
+                    _particleEngine.spawn(touch, point, (int)(dif / 2), 3, 3, 0, -2, -2, 4, 4, ParticleEngine.Type.DEFAULT);
                 }
                 touchHistory.Add(point);
             }

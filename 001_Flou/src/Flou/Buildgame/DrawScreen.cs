@@ -14,7 +14,6 @@ using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Input.Touch;
-using Microsoft.Phone.Net.NetworkInformation;
 
 namespace Flou.Buildgame
 {

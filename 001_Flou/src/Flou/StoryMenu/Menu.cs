@@ -7,7 +7,6 @@ namespace Flou.StoryMenu
   using Microsoft.Xna.Framework.Graphics;
   using Microsoft.Xna.Framework.Input.Touch;
 
-  using Flou.Extensions;
   public class Menu : Gamepart
   {
     #region Fields and Properties
