@@ -61,7 +61,7 @@ namespace FlouRunner
             box = new Animation(boxText, boxRects.Length);
             box.FrameTime = 40;
             box.RectangleList = boxRects;
-            box.LoopOptions = LoopOptions.Once;
+            box.LoopOptions = LoopOptions.LoopOnce;
             Location.Y = 175;
             openSE = Content.Load<SoundEffect>("effects\\cabinet-door-close-2");
             fallSE = Content.Load<SoundEffect>("effects\\trap-door-1");

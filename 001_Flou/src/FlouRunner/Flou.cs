@@ -159,7 +159,7 @@ namespace FlouRunner
             flou.FrameHeight = 250;
             flou.FrameWidth = 140;
             flou.Location = new Vector2(50, 170f);
-            flou.LoopOptions = LoopOptions.FromStart;
+            flou.LoopOptions = LoopOptions.LoopInfinite;
             flou.FrameTime = 30;
             flou.RowLength = 8;
             flou.TargetScale = 1f;
@@ -175,7 +175,7 @@ namespace FlouRunner
             flou.FrameWidth = 140;
             flou.Location = new Vector2(45f, 155f);
             flouShadowPosition = new Vector2(90 + _shadowOrigin.X, 170f + flou.ActualHeight);
-            flou.LoopOptions = LoopOptions.FromStart;
+            flou.LoopOptions = LoopOptions.LoopInfinite;
             flou.FrameTime = 30;
             flou.RowLength = 8;
             flou.TargetScale = 1f;
@@ -205,7 +205,7 @@ namespace FlouRunner
                 flou.StartFrame = 0;
                 flou.EndFrame = dieRects.Length - 1;
                 flou.FrameCount = dieRects.Length;
-                flou.LoopOptions = LoopOptions.Never;
+                flou.LoopOptions = LoopOptions.LoopOnce;
                 flou.RectangleList = dieRects;
                 flou.CurrentFrame = 0;
             }
@@ -216,7 +216,7 @@ namespace FlouRunner
                 flou.StartFrame = 0;
                 flou.EndFrame = smileRects.Length - 1;
                 flou.FrameCount = smileRects.Length;
-                flou.LoopOptions = LoopOptions.FromStart;
+                flou.LoopOptions = LoopOptions.LoopInfinite;
                 flou.RectangleList = smileRects;
                 flou.CurrentFrame = 0;
             }

@@ -140,7 +140,7 @@ namespace FlouRunner
                 a.FrameTime = 40;
                 a.RowLength = 10;
                 a.CurrentFrame = rnd.Next() % smokeRects.Length;
-                a.LoopOptions = LoopOptions.Loop;
+                a.LoopOptions = LoopOptions.LoopInfinite;
                 a.Play();
                 a.TargetScale = 1f;
                 a.Origin = new Vector2(110, 110);

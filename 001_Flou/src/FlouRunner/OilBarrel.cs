@@ -103,7 +103,7 @@ namespace FlouRunner
             boom = new Animation(Content.Load<Texture2D>("pilvirajahdys"), boomRect.Length);
             boom.RectangleList = boomRect;
             boom.RowLength = boomRect.Length;
-            boom.LoopOptions = LoopOptions.NoLoop;
+            boom.LoopOptions = LoopOptions.LoopOnce;
             boom.Location = new Vector2();
 
             blowSE = Content.Load<SoundEffect>("effects\\toaster-up-1");
@@ -115,7 +115,7 @@ namespace FlouRunner
                 explosionQueu.Add(anim);
                 anim.CurrentFrame = 0;
                 anim.RowLength = explosionRects.Length;
-                anim.LoopOptions = LoopOptions.NoLoop;
+                anim.LoopOptions = LoopOptions.LoopOnce;
                 anim.FrameTime = 40;
                 anim.RectangleList = explosionRects;
 

@@ -8,6 +8,7 @@ namespace Common.Animation
         LoopOnce,
         LoopInfinite,
         LoopFixedAmount,
-        NoPlayBack
+        NoPlayBack,
+        ForwardAndBackward
     }
 }
