@@ -1,0 +1,17 @@
+using System;
+
+namespace Flou
+{
+    public static class Program
+    {
+        [STAThread]
+        static void Main()
+        {
+            using (var game = new FlouGame())
+            {
+                game.Components.Add(new Stubs.PhoneInput(game));
+                game.Run();
+            }
+        }
+    }
+}

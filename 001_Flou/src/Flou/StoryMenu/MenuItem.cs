@@ -1,0 +1,98 @@
+namespace Flou.StoryMenu
+{
+    using Microsoft.Xna.Framework;
+    using Microsoft.Xna.Framework.Graphics;
+
+    using Common.Animation;
+
+    /// <summary>
+    /// One level node of the story map, drawn centred on Position and scrolled by CameraPosition.
+    /// </summary>
+    public class MenuItem
+    {
+        // The "stars" texture is one row of four equal frames, left to right showing 0, 1, 2 and 3
+        // earned stars (about 70 px wide each: Menu sparkles along 71 px from the strip's left).
+        private const int StarFrames = 4;
+
+        private Texture2D _texture;
+        private Texture2D _starTexture;
+
+        /// <summary>
+        /// Earned stars, 0 to 3.
+        /// </summary>
+        public int stars;
+
+        /// <summary>
+        /// Centre of the stars relative to the node's centre.
+        /// </summary>
+        public Vector2 starOff;
+
+        /// <summary>
+        /// The stars texture showing the frame of the earned stars; made when starTex is set.
+        /// </summary>
+        public Animation _starTex;
+
+        public MenuItem(int levelId, Texture2D texture)
+        {
+            LevelId = levelId;
+            _texture = texture;
+            starOff = new Vector2(0f, texture.Height / 2f);
+        }
+
+        public int LevelId { get; private set; }
+        public Vector2 Position { get; set; }
+        public Vector2 CameraPosition { get; set; }
+        public bool IsDisabled { get; set; }
+        public bool IsActive { get; set; }
+        public bool IsCompleted { get; set; }
+        public bool IsSelected { get; set; }
+        public bool IsFlouPresent { get; set; }
+
+        public Texture2D starTex
+        {
+            get
+            {
+                return _starTexture;
+            }
+            set
+            {
+                _starTexture = value;
+                _starTex = new Animation(value, StarFrames);
+                _starTex.FrameWidth = value.Width / StarFrames;
+                _starTex.FrameHeight = value.Height;
+                _starTex.RowLength = StarFrames;
+                _starTex.LoopOptions = LoopOptions.NoPlayBack;
+                _starTex.TargetScale = 1f;
+                _starTex.Origin = new Vector2(_starTex.FrameWidth / 2f, _starTex.FrameHeight / 2f);
+            }
+        }
+
+        /// <summary>
+        /// The node's area on the screen.
+        /// </summary>
+        public Rectangle Rectangle
+        {
+            get
+            {
+                var centre = Position + CameraPosition;
+                return new Rectangle((int)(centre.X - _texture.Width / 2f), (int)(centre.Y - _texture.Height / 2f), _texture.Width, _texture.Height);
+            }
+        }
+
+        public void Update(GameTime gameTime, Vector2? touch)
+        {
+            IsSelected = touch.HasValue && !IsDisabled && Rectangle.Contains(touch.Value);
+        }
+
+        public void Draw(SpriteBatch spriteBatch, GameTime gameTime)
+        {
+            spriteBatch.Draw(_texture, Rectangle, IsDisabled ? Color.Gray : Color.White);
+            if (IsCompleted)
+            {
+                _starTex.CurrentFrame = stars;
+                _starTex.Location = Position + CameraPosition + starOff;
+                _starTex.Draw(gameTime, spriteBatch);
+            }
+        }
+    }
+}
