@@ -120,6 +120,23 @@ namespace Flou.Slider
                     rPos.RemoveAt(nRandom);
                 }
 
+            // Half of all orders cannot be solved: their parity differs from the gap's distance to its home.
+            // Swapping two tiles of a row without the gap turns such an order into a solvable one.
+            int parity = (int)(6 - free.X - free.Y);
+            for (int k = 0; k < 16; k++)
+                for (int l = k + 1; l < 16; l++)
+                    if (grid[k / 4, k % 4] > grid[l / 4, l % 4])
+                        parity++;
+            if (parity % 2 == 1)
+            {
+                int row = free.Y == 0 ? 1 : 0;
+                int tile = grid[row, 0];
+                grid[row, 0] = grid[row, 1];
+                grid[row, 1] = tile;
+                positions[grid[row, 0] - 1] = new Vector2(0, row * squareHeight);
+                positions[grid[row, 1] - 1] = new Vector2(squareWidth, row * squareHeight);
+            }
+
             complete = false;
         }
    
