@@ -20,6 +20,8 @@ namespace Flou.Tests
     {
         private static readonly BlockingCollection<Action> Work = new BlockingCollection<Action>();
         private static readonly FieldInfo Accumulated = typeof(Game).GetField("_accumulatedElapsedTime", BindingFlags.Instance | BindingFlags.NonPublic);
+        private static readonly FieldInfo Previous = typeof(Game).GetField("_previousTicks", BindingFlags.Instance | BindingFlags.NonPublic);
+        private static readonly FieldInfo Timer = typeof(Game).GetField("_gameTimer", BindingFlags.Instance | BindingFlags.NonPublic);
         private static readonly FieldInfo Platform = typeof(Game).GetField("Platform", BindingFlags.Instance | BindingFlags.NonPublic);
 
         static GameHarness()
@@ -84,6 +86,7 @@ namespace Flou.Tests
             {
                 pump.Invoke(platform, null);
                 Accumulated.SetValue(Game, Game.TargetElapsedTime);
+                Previous.SetValue(Game, ((System.Diagnostics.Stopwatch)Timer.GetValue(Game)).Elapsed.Ticks);
                 Game.Tick();
             }
         }
