@@ -498,7 +498,7 @@ namespace Flou.AsteroidDefence
             _cSpawner.RandomSeed = RandomSeed;
             _cSpawner.CollectablesAmountToBeSpawned = 3;
             _cSpawner.init();
-            _cSpawner.TimeframeToSpawnAllCollectables = LevelLength;
+            _cSpawner.TimeframeToSpawnAllCollectables = SurvivalMode ? 0 : LevelLength;
             _scoreScreenInitialized = false;
         }
         private static bool Intersects(Vector2 a1, Vector2 a2, Vector2 b1, Vector2 b2, out Vector2 intersection)
