@@ -135,11 +135,11 @@ namespace Flou.MainMenu
             }
             else
             {
-                // Slide-out moves X from 0 toward -410 with a quartic ease-out. There is no clamp
-                // here; movement stops on the first Update that finds X at or below -410. Taps are
+                // Slide-out moves X from 0 toward -410 with a quartic ease-out. The time is held at
+                // ShowMoveTime, so X ends at -410 and the next Update stops the movement. Taps are
                 // ignored while hidden.
                 if (_position.X > -410)
-                    _position.X = -Quartic.EaseOut((float)_movementTime, 0, 410, 400);
+                    _position.X = -Quartic.EaseOut((float)Math.Min(_movementTime, ShowMoveTime), 0, 410, ShowMoveTime);
                 else
                     _ismoving = false;
             }
