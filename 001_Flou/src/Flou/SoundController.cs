@@ -44,12 +44,12 @@ namespace Flou
             UpdateState();
         }
 
-        public void PlayEffect(SoundEffect effect)
+        /// <summary>
+        /// Returns whether the effect was started.
+        /// </summary>
+        public bool PlayEffect(SoundEffect effect)
         {
-            if (Configuration.Current.SoundEffectsOn)
-            {
-                effect.Play();
-            }
+            return Configuration.Current.SoundEffectsOn && effect.Play();
         }
 
         /// <summary>
