@@ -256,9 +256,14 @@ namespace Flou.MainMenu
                 if (y < ListTop || y + _font.LineSpacing > ListBottom)
                     continue;
                 var points = scores[i].Points.ToString("N0");
+                var pointsLeft = left + 380 - _font.MeasureString(points).X;
+                // A long name is shortened so it ends before the points.
+                var name = scores[i].UserName;
+                while (name.Length > 0 && left + 80 + _font.MeasureString(name).X > pointsLeft - 10)
+                    name = name.Substring(0, name.Length - 1);
                 spriteBatch.DrawString(_font, (i + 1) + ".", new Vector2(left + 20, y), Color.White);
-                spriteBatch.DrawString(_font, scores[i].UserName, new Vector2(left + 80, y), Color.White);
-                spriteBatch.DrawString(_font, points, new Vector2(left + 380 - _font.MeasureString(points).X, y), Color.White);
+                spriteBatch.DrawString(_font, name, new Vector2(left + 80, y), Color.White);
+                spriteBatch.DrawString(_font, points, new Vector2(pointsLeft, y), Color.White);
             }
         }
     }
