@@ -11,7 +11,7 @@ namespace Stubs
     using Microsoft.Xna.Framework.Input;
     using Microsoft.Xna.Framework.Input.Touch;
 
-    public class PhoneInput : GameComponent
+    public class PhoneInput : DrawableGameComponent
     {
         private const string Sdl = "libSDL2-2.0.so.0";
         private const int BackButton = 4;
@@ -58,7 +58,11 @@ namespace Stubs
             SDL_JoystickSetVirtualButton(_joystick, BackButton, (byte)(pressed ? 1 : 0));
         }
 
-        public override void Update(GameTime gameTime)
+        /// <summary>
+        /// Reads the mouse and Escape once a frame, in Draw, which runs even on frames whose
+        /// Update returns early.
+        /// </summary>
+        public override void Draw(GameTime gameTime)
         {
             var buttons = SDL_GetMouseState(out int x, out int y);
             var position = new Vector2(x, y);
@@ -86,7 +90,7 @@ namespace Stubs
             var escape = Keyboard.GetState().IsKeyDown(Keys.Escape);
             SetBack(escape && !_escape);
             _escape = escape;
-            base.Update(gameTime);
+            base.Draw(gameTime);
         }
     }
 }
