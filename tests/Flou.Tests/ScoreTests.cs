@@ -63,6 +63,7 @@ namespace Flou.Tests
                 var highscore = Submit(h, name + "\n", () => Current(h) is StartMenu);
                 Assert.Equal(GameType.Build, GameHarness.Get<GameType>(highscore, "_mode"));
                 Assert.Contains(Board(h, highscore, GameType.Build), s => s.UserName == name && s.Points == 345);
+                Assert.False(GameHarness.Get<bool>(scoreScreen, "_isErrorMessageVisible"));
             });
         }
 

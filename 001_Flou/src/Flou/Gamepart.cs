@@ -326,6 +326,7 @@ namespace Flou
         {
             // Set first so Update stops opening keyboards and Draw shows the loading icon.
             _submittingHighscore = true;
+            _isErrorMessageVisible = false;
 
             var points = Gamepart.TotalScore;
             // The points are stored twice, as the number and as its string in Data.
