@@ -190,6 +190,8 @@ namespace Flou.StoryMenu
         }
       }
       _menuItems[Playerdata.Current.CurrentLevelId].IsFlouPresent = true;
+      _selectedMenuItem = _menuItems[Playerdata.Current.CurrentLevelId];
+      SelectedLevel = Flou.Storymode.LevelProvider.GetLevel(_selectedMenuItem.LevelId);
     }
     public override void LoadContent()
     {
