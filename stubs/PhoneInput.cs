@@ -1,7 +1,8 @@
 // Stand-in for the phone's touch screen and Back key on a desktop: the left mouse button is a
 // finger that follows the mouse, the right button a second finger pinned where it was pressed,
 // and a press of Escape presses the Back button of a virtual game controller, which GamePad
-// reports for one frame, as the phone reported its Back key.
+// reports for one frame, as the phone reported its Back key: pressed after a frame is drawn, let go
+// after the next frame's update (or, if that update returned early, after the next draw).
 namespace Stubs
 {
     using System;
@@ -11,7 +12,7 @@ namespace Stubs
     using Microsoft.Xna.Framework.Input;
     using Microsoft.Xna.Framework.Input.Touch;
 
-    public class PhoneInput : GameComponent
+    public class PhoneInput : DrawableGameComponent
     {
         private const string Sdl = "libSDL2-2.0.so.0";
         private const int BackButton = 4;
@@ -24,6 +25,8 @@ namespace Stubs
         private static extern IntPtr SDL_JoystickOpen(int deviceIndex);
         [DllImport(Sdl)]
         private static extern int SDL_JoystickSetVirtualButton(IntPtr joystick, int button, byte value);
+        [DllImport(Sdl)]
+        private static extern void SDL_JoystickUpdate();
 
         private static readonly MethodInfo AddEvent = typeof(TouchPanel).GetMethod("AddEvent",
             BindingFlags.Static | BindingFlags.NonPublic, null,
@@ -56,6 +59,7 @@ namespace Stubs
                 _joystick = SDL_JoystickOpen(SDL_JoystickAttachVirtual(1, 0, 5, 0));
             }
             SDL_JoystickSetVirtualButton(_joystick, BackButton, (byte)(pressed ? 1 : 0));
+            SDL_JoystickUpdate();
         }
 
         public override void Update(GameTime gameTime)
@@ -83,10 +87,15 @@ namespace Stubs
                 Touch(2, TouchLocationState.Released, _rightPosition);
             _right = right;
 
+            SetBack(false);
+            base.Update(gameTime);
+        }
+
+        public override void Draw(GameTime gameTime)
+        {
             var escape = Keyboard.GetState().IsKeyDown(Keys.Escape);
             SetBack(escape && !_escape);
             _escape = escape;
-            base.Update(gameTime);
         }
     }
 }
