@@ -104,7 +104,14 @@ namespace Flou.Tests
                 deactivate.Invoke(h.Game, new object[] { h.Game, EventArgs.Empty });
                 h.Step();
                 Assert.False(GameHarness.Get<bool>(h.Game, "_isPaused"));
+                h.Tap(275, 315);
+                h.Step(20);
+                deactivate.Invoke(h.Game, new object[] { h.Game, EventArgs.Empty });
+                h.Step();
+                Assert.False(GameHarness.Get<bool>(h.Game, "_isPaused"));
 
+                h.Back();
+                h.Step(20);
                 h.Tap(700, 100);
                 h.Step(20);
                 deactivate.Invoke(h.Game, new object[] { h.Game, EventArgs.Empty });
