@@ -1,7 +1,8 @@
 // Stand-in for the phone's touch screen and Back key on a desktop: the left mouse button is a
 // finger that follows the mouse, the right button a second finger pinned where it was pressed,
 // and a press of Escape presses the Back button of a virtual game controller, which GamePad
-// reports for one frame, as the phone reported its Back key.
+// reports for one frame, as the phone reported its Back key: pressed after a frame is drawn, let go
+// after the next frame's update (or, if that update returned early, after the next draw).
 namespace Stubs
 {
     using System;
@@ -24,6 +25,8 @@ namespace Stubs
         private static extern IntPtr SDL_JoystickOpen(int deviceIndex);
         [DllImport(Sdl)]
         private static extern int SDL_JoystickSetVirtualButton(IntPtr joystick, int button, byte value);
+        [DllImport(Sdl)]
+        private static extern void SDL_JoystickUpdate();
 
         private static readonly MethodInfo AddEvent = typeof(TouchPanel).GetMethod("AddEvent",
             BindingFlags.Static | BindingFlags.NonPublic, null,
@@ -56,13 +59,10 @@ namespace Stubs
                 _joystick = SDL_JoystickOpen(SDL_JoystickAttachVirtual(1, 0, 5, 0));
             }
             SDL_JoystickSetVirtualButton(_joystick, BackButton, (byte)(pressed ? 1 : 0));
+            SDL_JoystickUpdate();
         }
 
-        /// <summary>
-        /// Reads the mouse and Escape once a frame, in Draw, which runs even on frames whose
-        /// Update returns early.
-        /// </summary>
-        public override void Draw(GameTime gameTime)
+        public override void Update(GameTime gameTime)
         {
             var buttons = SDL_GetMouseState(out int x, out int y);
             var position = new Vector2(x, y);
@@ -87,10 +87,15 @@ namespace Stubs
                 Touch(2, TouchLocationState.Released, _rightPosition);
             _right = right;
 
+            SetBack(false);
+            base.Update(gameTime);
+        }
+
+        public override void Draw(GameTime gameTime)
+        {
             var escape = Keyboard.GetState().IsKeyDown(Keys.Escape);
             SetBack(escape && !_escape);
             _escape = escape;
-            base.Draw(gameTime);
         }
     }
 }
