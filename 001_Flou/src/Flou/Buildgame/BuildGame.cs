@@ -236,7 +236,7 @@ namespace Flou.Buildgame
             }
             _particleEngine.update();
             if (ShowReset || ShowPointScreen || _tutorialLightbox.IsVisible) return;
-            if (touches.Count > 0 && belt.ShapeInPosition && delay == 0 && failCount <= 100)
+            if (touches.Count > 0 && belt.ShapeInPosition && !belt.ShapeComplete && delay == 0 && failCount <= 100)
             {
                 Vector2 point = touches[0].Position;
                 if (touchHistory.Count > 0)
