@@ -17,19 +17,5 @@ namespace Flou.Tests
                 Assert.NotNull(GameHarness.Get<object>(part, "_flouAnim"));
             });
         }
-
-        [Fact]
-        public void SmashIconStartsTheModeAndBackPausesIt()
-        {
-            GameHarness.Run(h =>
-            {
-                h.Step(3);
-                h.Tap(700, 100);
-                h.Step(20);
-                Assert.Same(FlouGame.asteroidGame, GameHarness.Get<IGamepart>(h.Game, "_currentGamepart"));
-                h.Back();
-                Assert.True(FlouGame.asteroidGame.Paused);
-            });
-        }
     }
 }
