@@ -41,20 +41,16 @@ namespace Mogade.WindowsPhone
     {
         private static readonly MogadeConfiguration Current = new MogadeConfiguration();
 
-        /// <summary>
-        /// Recorded only: the in-memory service keeps every score and needs no identity of the
-        /// device's user.
-        /// </summary>
-        public UniqueIdStrategy UniqueIdStrategy { get; private set; }
-
         public static void Configuration(Action<MogadeConfiguration> configure)
         {
             configure(Current);
         }
 
+        /// <summary>
+        /// The in-memory service keeps every score and needs no identity of the device's user.
+        /// </summary>
         public MogadeConfiguration UsingUniqueIdStrategy(UniqueIdStrategy strategy)
         {
-            UniqueIdStrategy = strategy;
             return this;
         }
     }

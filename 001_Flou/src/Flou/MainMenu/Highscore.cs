@@ -52,10 +52,6 @@ namespace Flou.MainMenu
         private readonly IList<Score>[] _boards = new IList<Score>[3];
         private readonly bool[] _loading = new bool[3];
         private readonly bool[] _failed = new bool[3];
-        /// <summary>
-        /// Raised by ResetScores so that answers to reads started before it are dropped.
-        /// </summary>
-        private int _readRound;
 
         private GameType _mode;
         private float _scroll;
@@ -112,7 +108,6 @@ namespace Flou.MainMenu
         {
             lock (_lock)
             {
-                _readRound++;
                 Array.Clear(_boards, 0, _boards.Length);
                 Array.Clear(_loading, 0, _loading.Length);
                 Array.Clear(_failed, 0, _failed.Length);
@@ -184,7 +179,6 @@ namespace Flou.MainMenu
         /// </summary>
         private void Read(int board)
         {
-            var round = _readRound;
             _loading[board] = true;
             string key = board == (int)GameType.Runner ? MogadeConnection.FlowLeaderBoardKey
                        : board == (int)GameType.Asteroid ? MogadeConnection.AsteroidLeaderBoardKey
@@ -195,8 +189,6 @@ namespace Flou.MainMenu
                 {
                     lock (_lock)
                     {
-                        if (round != _readRound)
-                            return;
                         _loading[board] = false;
                         if (r != null && r.Success)
                             _boards[board] = r.Data;

@@ -60,9 +60,7 @@ namespace Flou.StoryMenu
                 _starTex = new Animation(value, StarFrames);
                 _starTex.FrameWidth = value.Width / StarFrames;
                 _starTex.FrameHeight = value.Height;
-                _starTex.RowLength = StarFrames;
                 _starTex.LoopOptions = LoopOptions.NoPlayBack;
-                _starTex.TargetScale = 1f;
                 _starTex.Origin = new Vector2(_starTex.FrameWidth / 2f, _starTex.FrameHeight / 2f);
             }
         }
