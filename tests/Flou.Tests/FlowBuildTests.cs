@@ -1,7 +1,9 @@
 using System.Collections;
 using System.Collections.Generic;
+using System.Linq;
 using System.Reflection;
 using Flou.Buildgame;
+using Flou.Storymode;
 using FlouRunner;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Input.Touch;
@@ -32,18 +34,7 @@ namespace Flou.Tests
             GameHarness.Run(h =>
             {
                 var runner = StartRunner(h);
-                var enemies = GameHarness.Get<IList>(runner, "enemies");
-                object box = null;
-                for (int i = 0; box == null && i < 40; i++)
-                {
-                    // The first enemy of a run is random; a reset draws again until it is a box.
-                    runner.Restart();
-                    while (enemies.Count == 0)
-                        h.Step();
-                    if (enemies[0].GetType().Name == "Box")
-                        box = enemies[0];
-                }
-                Assert.NotNull(box);
+                var box = FirstEnemy(h, runner, "Box");
                 while (X(box) > 400)
                     h.Step();
                 Assert.True(CanKill(box));
@@ -57,6 +48,27 @@ namespace Flou.Tests
                 while (X(box) > -150 && !GameHarness.Get<bool>(runner, "died"))
                     h.Step();
                 Assert.False(GameHarness.Get<bool>(runner, "died"));
+            });
+        }
+
+        [Fact]
+        public void BarrelTappedUntilItBlowsLeavesOnceItsExplosionEnds()
+        {
+            GameHarness.Run(h =>
+            {
+                var runner = StartRunner(h);
+                var barrel = FirstEnemy(h, runner, "OilBarrel");
+                while (X(barrel) > 450)
+                    h.Step();
+                while (CanKill(barrel))
+                    h.Tap(X(barrel) + 60, 340);
+                var boom = GameHarness.Get<Common.Animation.Animation>(barrel, "boom");
+                while (boom.CurrentFrame < boom.EndFrame)
+                    h.Step();
+                h.Step();
+                Assert.False(GameHarness.Get<bool>(runner, "died"));
+                Assert.True(X(barrel) > 0);
+                Assert.DoesNotContain(barrel, GameHarness.Get<IList>(runner, "enemies").Cast<object>());
             });
         }
 
@@ -122,6 +134,32 @@ namespace Flou.Tests
         }
 
         [Fact]
+        public void StoryBuildLevelBringsEachOfItsShapesBeforeItIsPassed()
+        {
+            GameHarness.Run(h =>
+            {
+                h.Step(3);
+                var level = LevelProvider.GetLevel(3);
+                h.Game.GotoGamePart(GameStage.Thirdmode, LevelProvider.GenerateLevel(level));
+                var build = FlouGame.buildGame;
+                var belt = GameHarness.Get<object>(build, "belt");
+                int traced = 0;
+                for (int f = 0; f < 4000 && !Playerdata.Current.PassedLevelIds.Contains(3); f++)
+                {
+                    h.Step();
+                    if (GameHarness.Get<bool>(belt, "ShapeInPosition") && !GameHarness.Get<bool>(belt, "ShapeComplete") && GameHarness.Get<int>(build, "delay") == 0)
+                    {
+                        h.Step();
+                        Draw(h, Outline(build));
+                        traced++;
+                    }
+                }
+                Assert.Equal((int)level.Params[0], traced);
+                Assert.Contains(3, Playerdata.Current.PassedLevelIds);
+            });
+        }
+
+        [Fact]
         public void DistanceOfAPointToASegmentIsToItsNearestPoint()
         {
             var build = new BuildGame();
@@ -177,6 +215,23 @@ namespace Flou.Tests
             return FlouGame.runnerGame;
         }
 
+        /// <summary>
+        /// The first enemy of a run is random; a reset draws again until it is of the kind asked.
+        /// </summary>
+        private static object FirstEnemy(GameHarness h, Runner runner, string kind)
+        {
+            var enemies = GameHarness.Get<IList>(runner, "enemies");
+            for (int i = 0; i < 40; i++)
+            {
+                runner.Restart();
+                while (enemies.Count == 0)
+                    h.Step();
+                if (enemies[0].GetType().Name == kind)
+                    return enemies[0];
+            }
+            throw new Xunit.Sdk.XunitException("no " + kind + " came first in 40 runs");
+        }
+
         private static BuildGame StartBuild(GameHarness h, out object belt, out List<Vector2> outline)
         {
             h.Step(3);
@@ -189,13 +244,22 @@ namespace Flou.Tests
             while (!GameHarness.Get<bool>(belt, "ShapeInPosition"))
                 h.Step();
             h.Step();
+            outline = Outline(build);
+            return build;
+        }
+
+        /// <summary>
+        /// The corners of the shape on the drawing board, back to the first.
+        /// </summary>
+        private static List<Vector2> Outline(BuildGame build)
+        {
             var screen = GameHarness.Get<object>(build, "screen");
             var offset = GameHarness.Get<Vector2>(screen, "shapePosition") - GameHarness.Get<Vector2>(screen, "shapeOrigin");
-            outline = new List<Vector2>();
+            var outline = new List<Vector2>();
             foreach (var corner in GameHarness.Get<List<Vector2>>(build, "targetShape"))
                 outline.Add(corner + offset);
             outline.Add(outline[0]);
-            return build;
+            return outline;
         }
 
         /// <summary>

@@ -1,5 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
+using System.Linq;
 using Flou.StoryMenu;
 using Flou.Storymode;
 using FlouRunner;
@@ -39,6 +40,13 @@ namespace Flou.Tests
                 var runner = FlouGame.runnerGame;
                 Assert.Same(runner, Current(h));
                 Assert.True(runner.Tutorial);
+                // The tutorial's box, pipe and barrel are taken out of the queue, so no enemy is held twice.
+                var generator = GameHarness.Get<object>(runner, "generator");
+                var held = new List<object>();
+                foreach (var list in new[] { GameHarness.Get<IList>(generator, "queu"), GameHarness.Get<IList>(generator, "current"), GameHarness.Get<IList>(runner, "enemies") })
+                    held.AddRange(list.Cast<object>());
+                Assert.Equal(6, held.Count);
+                Assert.Equal(6, held.Distinct().Count());
 
                 // Two bonus items collected in a tutorial earn three stars.
                 var collected = GameHarness.Get<IList>(runner, "_collectedBonusItems");

@@ -112,6 +112,7 @@ namespace FlouRunner
             current.Add(queu[0]);
             current.Add(queu[2]);
             current.Add(queu[4]);
+            queu.RemoveAll(current.Contains);
             
         }
 

@@ -190,7 +190,7 @@ namespace FlouRunner
 
         public override bool isDead()
         {
-            if (health <= 0 && boom.CurrentFrame == boomRect.Length - 1) return false;
+            if (health <= 0 && boom.CurrentFrame == boomRect.Length - 1) return true;
 
             return false;
         }

@@ -219,13 +219,13 @@ namespace FlouRunner
                 
                 a.Location = new Vector2();
                 a.CurrentFrame = i;               
+                a.RectangleList = cloudRects;
                 clouds.Add(a);
                 // Each cloud gets a 300 px slot plus up to 399 px of jitter, so neighbouring
                 // clouds may overlap.
                 randomizeCloud(a, (i) * 300);
 
                 a.LoopOptions = LoopOptions.NoPlayBack;
-                a.RectangleList = cloudRects;
 
                 cloudPositions.Add((int)a.Location.X);
 

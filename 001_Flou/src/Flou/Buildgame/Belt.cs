@@ -121,7 +121,7 @@ namespace Flou.Buildgame {
 		}
 
 		private void nextShape() {
-			if ( opened >= ShapeAmount - 1 )
+			if ( opened >= ShapeAmount )
 				ShapesDone = true;
 
 			if ( !ShapesDone ) {

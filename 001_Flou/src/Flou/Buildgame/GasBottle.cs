@@ -49,7 +49,7 @@ namespace Flou.Buildgame
         {
             beginning = true;
             _failCount = 100;
-            meterRot = (float)((Math.PI *  3 / 4) -  (Math.Min(100,failCount) / 100) * Math.PI *1.3)-meterRot;
+            meterRot = (float)((Math.PI *  3 / 4) -  (Math.Min(100,failCount) / 100) * Math.PI *1.3);
             flouPos = new Vector2(167, 240);
         }
 
