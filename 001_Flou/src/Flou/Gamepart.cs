@@ -417,7 +417,8 @@ namespace Flou
 
             if (_submittingHighscore)
             {
-                spriteBatch.Draw(_loadingTexture, LoadingPosition, Color.White);
+                var loadingOrigin = new Vector2(_loadingTexture.Width / 2, _loadingTexture.Height / 2);
+                spriteBatch.Draw(_loadingTexture, LoadingPosition + loadingOrigin, null, Color.White, _loadingRotation, loadingOrigin, 1, SpriteEffects.None, 0);
             }
 
             spriteBatch.End();

@@ -292,7 +292,7 @@ namespace Flou.StoryMenu
       _scrollSpeed += (0 - _scrollSpeed)/20;
       if (Math.Abs(_scrollSpeed) < 0.1) _scrollSpeed = 0.0f;
 
-      if (touch != null && _scrollSpeed < 10)
+      if (touch != null && Math.Abs(_scrollSpeed) < 10)
       {
         var previous = _selectedMenuItem;
 
