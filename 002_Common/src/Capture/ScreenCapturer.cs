@@ -38,9 +38,11 @@ namespace Common.Capture
             {
                 RenderTarget.SaveAsJpeg(stream, RenderTarget.Width, RenderTarget.Height);
                 stream.Seek(0, SeekOrigin.Begin);
-                MediaLibrary library = new MediaLibrary();
-                string name = _name + DateTime.Now.ToString("yyyy-MM-dd_hh:mm:ss");
-                library.SavePicture(name, stream);
+                using (MediaLibrary library = new MediaLibrary())
+                {
+                    string name = _name + DateTime.Now.ToString("yyyy-MM-dd_HH:mm:ss");
+                    library.SavePicture(name, stream);
+                }
             }
         }
     }
