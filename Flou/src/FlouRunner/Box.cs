@@ -115,18 +115,17 @@ namespace FlouRunner
         public override bool checkKill(Flou flou)
         {
             bool ret = false;
-            if (Location.X < flou.flou.Location.X + (int)flou.flou.CurrentRectangle.Width / 2 - 30 && box.CurrentFrame!=0)
+            if (Location.X < flou.flou.Location.X + flou.flou.CurrentRectangle.Width / 2 - 30 && box.CurrentFrame!=0)
             {
-                float pm = flou.flou.Location.Y;
-                float f = Math.Abs(flou.flou.Location.X + flou.flou.CurrentRectangle.Width / 2 - 30 - Location.X);
-                if (f < 200)
+                float distance = Math.Abs(flou.flou.Location.X + flou.flou.CurrentRectangle.Width / 2 - 30 - Location.X);
+                if (distance < 200)
                 {
-                    if (f > 140 && f < 170)
+                    if (distance > 140 && distance < 170)
                     {
                         flou.flou.Location.Y = 40;
                         flou.shadowScale = 0;
                     }
-                    else if (f >= 170)
+                    else if (distance >= 170)
                     {
                         if (box.CurrentFrame == 6)
                         {
@@ -134,13 +133,13 @@ namespace FlouRunner
                             box.Play();
                             SoundController.Current.PlayEffect(fallSE);
                         }
-                        flou.flou.Location.Y = 40 + ((f - 170) / 30) * ((170 - 40));
-                        flou.shadowScale = 1 - (1 - (f - 170) / 30);
+                        flou.flou.Location.Y = 40 + ((distance - 170) / 30) * ((170 - 40));
+                        flou.shadowScale = 1 - (1 - (distance - 170) / 30);
                     }
                     else
                     {
-                        flou.flou.Location.Y = 170 - (f / 140) * (170 - 40);
-                        flou.shadowScale = 1 - f / 140;
+                        flou.flou.Location.Y = 170 - (distance / 140) * (170 - 40);
+                        flou.shadowScale = 1 - distance / 140;
                     }
 
                 }

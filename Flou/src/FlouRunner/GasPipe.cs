@@ -95,10 +95,10 @@ namespace FlouRunner
 
         public override bool canKill()
         {
-            bool ok = true;
+            bool noneHeld = true;
             for (int i = 0; i < held.Count; i++)
-                ok = ok && held[i] == 0;
-            return ok;
+                noneHeld = noneHeld && held[i] == 0;
+            return noneHeld;
         }
         public override int Width
         {
@@ -131,7 +131,7 @@ namespace FlouRunner
             gasType = rnd.Next() % 2;
             Location.Y = gasType == 0 ? 140 : 20;
 
-            List<Vector2> temp = new List<Vector2>(gasType == 0 ? smokePositions1 : smokePositions2);
+            List<Vector2> freePositions = new List<Vector2>(gasType == 0 ? smokePositions1 : smokePositions2);
             int amt = 1;
             for (int i = 0; i < amt; i++)
             {
@@ -144,10 +144,10 @@ namespace FlouRunner
                 a.Play();
                 a.TargetScale = 1f;
                 a.Origin = new Vector2(110, 110);
-                int ind = rnd.Next() % temp.Count;
-                a.Location = temp[ind];
+                int ind = rnd.Next() % freePositions.Count;
+                a.Location = freePositions[ind];
                 smokeLocations.Add(a.Location);
-                temp.RemoveAt(ind);
+                freePositions.RemoveAt(ind);
                 blockTime.Add(rnd.Next() % 5 + 1);
                 smokes.Add(a);
             }
@@ -174,15 +174,13 @@ namespace FlouRunner
                 smokes[i].Location = new Vector2(Location.X + v.X, v.Y + Location.Y);
                 held[i] = 0;
             }
-            bool decide = true;
+            bool allHeld = true;
             for (int i = 0; i < tc.Count; i++)
             {
                 TouchLocation tl = tc[i];
                 for (int j = 0; j < smokes.Count; j++)
                 {
                     Animation s = smokes[j];
-                    Rectangle r = s.CurrentRectangle;
-                    Vector2 v = s.Location;
                     if (tl.Position.X > s.Location.X - 100 && tl.Position.X < s.Location.X + 100 && tl.Position.Y > s.Location.Y - 100 && tl.Position.Y < s.Location.Y + 100)
                     {
                         held[j] = 1;
@@ -191,11 +189,11 @@ namespace FlouRunner
             }
 
             for (int i = 0; i < held.Count; i++)
-                decide = decide && held[i] == 1;
+                allHeld = allHeld && held[i] == 1;
 
-            if (decide && leakSEInstance.State == SoundState.Playing)
+            if (allHeld && leakSEInstance.State == SoundState.Playing)
                 leakSEInstance.Stop();
-            else if (!decide && Configuration.Current.SoundEffectsOn && leakSEInstance.State == SoundState.Stopped)
+            else if (!allHeld && Configuration.Current.SoundEffectsOn && leakSEInstance.State == SoundState.Stopped)
                 leakSEInstance.Play();
         }
 
@@ -204,7 +202,6 @@ namespace FlouRunner
             spriteBatch.Draw(gasType == 0 ? gasText1 : gasText2, Location, Color.White);
             for (int i = 0; i < smokes.Count; i++)
             {
-                Animation s = smokes[i];
                 Vector2 v = smokeLocations[i];
                 smokes[i].Location = new Vector2(Location.X + v.X, v.Y + Location.Y);
                 if (held[i] == 0)

@@ -69,8 +69,8 @@ namespace FlouRunner
         {
             if (current.Count == 0)
             {
-                int q = queu.Count;
-                for (int c = 0; c < q; c++)
+                int count = queu.Count;
+                for (int c = 0; c < count; c++)
                 {
                     int r = rnd.Next() % queu.Count;
                     current.Add(queu[r]);

@@ -25,7 +25,7 @@ namespace FlouRunner
         float speed = 1;
         Random rnd = new Random();
         float spawnDelay = 550;
-        float lastSpan = -490;
+        float lastSpawnPosition = -490;
         
         List<BonusItem> _bonusItems;
         IList<BonusItem> _collectedBonusItems;
@@ -141,7 +141,7 @@ namespace FlouRunner
 
             enemies.Clear();
             _bonusItems.Clear();
-            lastSpan = -490;
+            lastSpawnPosition = -490;
             spawnDelay = 500;
 
             _worldColor = Color.White;
@@ -210,9 +210,6 @@ namespace FlouRunner
             flou.LoadContent(Content);
             world.LoadContent(Content);
             generator.LoadContent(Content);
-
-            Color c = Color.White;
-            c.A = 200;
 
             _particleEngine = new ParticleEngine();
             Dictionary<ParticleEngine.Type, Texture2D> textures = new Dictionary<ParticleEngine.Type, Texture2D>();
@@ -358,7 +355,7 @@ namespace FlouRunner
                     {
                         speed += 0.2f;
                     }
-                    else speed = (float)speedTarget;
+                    else speed = speedTarget;
                 }
 
                 if (!haltWorld) world.position += speed;
@@ -379,8 +376,7 @@ namespace FlouRunner
                     int i = 0;
                     foreach (TouchLocation tl in col)
                     {
-                        TouchLocation n = new TouchLocation(tl.Id, tl.State, new Vector2(800 - tl.Position.X, tl.Position.Y));
-                        locations[i] = n;
+                        locations[i] = new TouchLocation(tl.Id, tl.State, new Vector2(800 - tl.Position.X, tl.Position.Y));
                         i++;
                     }
                     col = new TouchCollection(locations);
@@ -529,14 +525,14 @@ namespace FlouRunner
                     }
                 }
 
-                if (world.position - lastSpan > spawnDelay && !died && !finishingLevel)
+                if (world.position - lastSpawnPosition > spawnDelay && !died && !finishingLevel)
                 {
                     if (!Tutorial || enemies.Count == 0)
                     {
-                        lastSpan = world.position + (rnd.Next() % 100);
+                        lastSpawnPosition = world.position + (rnd.Next() % 100);
                         Enemy e = generator.getNextEnemy();
-                        if (e is GasPipe) lastSpan += 150;
-                        if (e is ElectricPole) lastSpan += 50;
+                        if (e is GasPipe) lastSpawnPosition += 150;
+                        if (e is ElectricPole) lastSpawnPosition += 50;
                         enemies.Add(e);
                         e.Location.X = Graphics.GraphicsDevice.Viewport.Width;
                     }

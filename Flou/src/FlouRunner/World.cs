@@ -192,7 +192,7 @@ namespace FlouRunner
 
             for (int i = 0; i < _grassAmount; i++)
             {
-                Animation a = new Animation(grassTex, 14);
+                Animation a = new Animation(grassTex, grassRects.Length);
                 a.LoopOptions = LoopOptions.NoPlayBack;
                 a.RectangleList = grassRects;
 
@@ -347,10 +347,10 @@ namespace FlouRunner
                 // The gap starts as r%40 - 10, which is -10..29, and about 30% of the time 300 is
                 // added. Gaps above 20 are rounded down to a multiple of 20 (25 becomes 20, 305
                 // becomes 300). Anything else becomes -2, so neighbours overlap by 2 px.
-                int x = (r.Next() % 40) + (r.NextDouble() < 0.3 ? 300 : 0) - 10;
-                if (x > 20) x = (int)Math.Floor((float)x / 20) * 20;
-                else x = -2;
-                lastX += a.CurrentRectangle.Width + x;
+                int gap = (r.Next() % 40) + (r.NextDouble() < 0.3 ? 300 : 0) - 10;
+                if (gap > 20) gap = (int)Math.Floor((float)gap / 20) * 20;
+                else gap = -2;
+                lastX += a.CurrentRectangle.Width + gap;
                 // Buildings up to 300 px tall get Y = 360 - height, so their bottom sits at y 360.
                 // A taller one (322) is placed as if it were 22 tall, at y 338, and extends below.
                 a.Location.Y = 260 - (a.CurrentRectangle.Height > 300 ? a.CurrentRectangle.Height - 300 : a.CurrentRectangle.Height) + 100;
@@ -405,7 +405,7 @@ namespace FlouRunner
 
             // This half-speed result is then replaced by a fixed 5 px slice at X 0. drawBackground
             // stretches that slice over the whole viewport, so the sky does not scroll.
-            sourceRectSkyline.X = ((int)(position / 2.0f)) % skyline.Width; ;
+            sourceRectSkyline.X = ((int)(position / 2.0f)) % skyline.Width;
             if (sourceRectSkyline.X > skyline.Width - viewPort.Width)
             {
                 sourceRectSkyline.Width = skyline.Width - sourceRectSkyline.X;
@@ -425,9 +425,9 @@ namespace FlouRunner
             // position 4000 with an 800 px viewport the view is at 1000, which triggers once the
             // last X is below 600. The seed comes from the first position, so the next layout is
             // repeatable.
-            if (((float)position / 4.0f) > buildingPositions[buildingPositions.Count - 1] + viewPort.Width/2)
+            if ((position / 4.0f) > buildingPositions[buildingPositions.Count - 1] + viewPort.Width/2)
             {
-                buildWorld((buildingPositions[0] + 1324) % 125423, (int)(((float)position / 4.0f) + (float)viewPort.Width*2.0f));
+                buildWorld((buildingPositions[0] + 1324) % 125423, (int)((position / 4.0f) + viewPort.Width*2.0f));
             }
 
             for (int i = 0; i < count; i++)
@@ -435,20 +435,20 @@ namespace FlouRunner
                 Animation a = buildings[i];
 
 
-                a.Location.X = buildingPositions[i] - (float)position / 4.0f;
+                a.Location.X = buildingPositions[i] - position / 4.0f;
             }
 
             for (int i = 0; i < grass.Count; i++)
             {
                 Animation a = grass[i];
 
-                a.Location.X = grassPositions[i] - (float)position;
+                a.Location.X = grassPositions[i] - position;
                 if ((a.Location.X + a.CurrentRectangle.Width) < 0)
                 {
 
                     // The offset is in world units, so once the next update subtracts position the
                     // sprite lands at least 100 px past the right edge.
-                    randomizeGrass(a, (int)(position + (float)viewPort.Width + 100.0f), i % 3 == 0);
+                    randomizeGrass(a, (int)(position + viewPort.Width + 100.0f), i % 3 == 0);
                     grassPositions[i] = (int)a.Location.X;
                 }
             }
@@ -457,12 +457,12 @@ namespace FlouRunner
             {
                 Animation a = clouds[i];
 
-                a.Location.X = cloudPositions[i] - (float)position / 6.0f;
+                a.Location.X = cloudPositions[i] - position / 6.0f;
                 if ((a.Location.X + a.CurrentRectangle.Width) < 0)
                 {
                     // Uses the same one-sixth scale as the clouds' scroll, so the cloud reappears
                     // at least two viewports ahead.
-                    randomizeCloud(a, (int)((float)position / 6.0f + (float)viewPort.Width*2));
+                    randomizeCloud(a, (int)(position / 6.0f + viewPort.Width*2));
 
 
                     cloudPositions[i] = (int)a.Location.X;
