@@ -22,7 +22,7 @@ namespace Flou.AsteroidDefence
         Vector2? _touchPoint1;
         Vector2? _touchPoint2;
         Texture2D _lineTexture;
-        Texture2D _robotTexture;
+        Texture2D _shipTexture;
         Texture2D _planet1;
         Texture2D _planet2;
         Vector2 _planet1Position;
@@ -96,9 +96,9 @@ namespace Flou.AsteroidDefence
             _r = new Random(RandomSeed);
             TouchPanel.EnabledGestures = GestureType.Tap;
             _lineTexture = Content.Load<Texture2D>("laser");
-            _robotTexture = Content.Load<Texture2D>("flou-ufo-healthanimation");
+            _shipTexture = Content.Load<Texture2D>("flou-ufo-healthanimation");
             _bgTexture = Content.Load<Texture2D>("asteroids-bg");
-            _spaceShip = new SpaceShip(_robotTexture, new Vector2(360, 210));
+            _spaceShip = new SpaceShip(_shipTexture, new Vector2(360, 210));
             _particleEngine.initialize(new Dictionary<ParticleEngine.Type, Texture2D>{ 
                 { ParticleEngine.Type.DEFAULT, Content.Load<Texture2D>("touch-particle") }
             });
@@ -120,10 +120,10 @@ namespace Flou.AsteroidDefence
         {
             for (int i = 0; i < _asteroidAmount; i++)
             {
-                var a = RandomizeStartLocation();
+                var position = RandomizeStartLocation();
                 
-                var v = RandomizeSpeed(a, _spaceShip.Position);
-                var newAsteroid = new Asteroid(a, v, _asteroidTextures);
+                var speed = RandomizeSpeed(position, _spaceShip.Position);
+                var newAsteroid = new Asteroid(position, speed, _asteroidTextures);
 
                 if (i == _r.Next(15)+15)
                 {
@@ -138,8 +138,7 @@ namespace Flou.AsteroidDefence
 
         private Vector2 RandomizePlanetPosition()
         {
-            var vector = new Vector2(_r.Next(960), _r.Next(600));
-            return vector;
+            return new Vector2(_r.Next(960), _r.Next(600));
         }
 
         private Vector2 RandomizeSpeed(Vector2 position, Vector2 shipPosition)
@@ -154,9 +153,9 @@ namespace Flou.AsteroidDefence
 
         private Vector2 RandomizeStartLocation()
         {
-            int randomWidthEdge = _r.Next(0, 800);
-            int randomHeightEdge = _r.Next(0, 480);
-            Vector2 position = new Vector2(randomWidthEdge, randomHeightEdge);
+            int randomX = _r.Next(0, 800);
+            int randomY = _r.Next(0, 480);
+            Vector2 position = new Vector2(randomX, randomY);
             if (_r.Next(10) % 2 == 0)
             {
                 if (_r.Next(10) % 2 == 0)
@@ -339,11 +338,11 @@ namespace Flou.AsteroidDefence
             if (c != null)
             {
                 c.Texture = Content.Load<Texture2D>(c.TextureName);
-                Vector2 a = RandomizeStartLocation();
-                Vector2 v = RandomizeSpeed(a, _spaceShip.Position);
-                var l = new List<Texture2D>();
-                l.Add(c.Texture);
-                var cAsteroid = new Asteroid(a, v, l);
+                Vector2 position = RandomizeStartLocation();
+                Vector2 speed = RandomizeSpeed(position, _spaceShip.Position);
+                var textures = new List<Texture2D>();
+                textures.Add(c.Texture);
+                var cAsteroid = new Asteroid(position, speed, textures);
                 cAsteroid.SetAsCollectableItem(c);
                 _asteroids.Add(cAsteroid);
             }
@@ -367,8 +366,8 @@ namespace Flou.AsteroidDefence
                 _tutorialLightbox.Show();
                 if (tc.Count == 1)
                 {
-                    var cnext = tc[0];
-                    if (CloseTutorialRectangle.Contains(new Point((int)cnext.Position.X, (int)cnext.Position.Y)))
+                    var touch = tc[0];
+                    if (CloseTutorialRectangle.Contains(new Point((int)touch.Position.X, (int)touch.Position.Y)))
                     {
                         tutorialStep++;
                         _tutorialLightbox.Hide();
@@ -423,8 +422,8 @@ namespace Flou.AsteroidDefence
             foreach( Asteroid asteroid in toberemoved)
             {
                 _asteroids.Remove(asteroid);
-                var a = RandomizeStartLocation();
-                asteroid.Reset(a, RandomizeSpeed(a, _spaceShip.Position));
+                var position = RandomizeStartLocation();
+                asteroid.Reset(position, RandomizeSpeed(position, _spaceShip.Position));
                 if (!asteroid.IsCollectableItem)
                 {
                     _asteroidPool.Add(asteroid);

@@ -18,8 +18,8 @@ namespace Flou.Buildgame {
 
 		private float wheel1Rot = 0, wheel2Rot = 0;
 
-		private float bx;
-		public float Position { get { return bx; } set { bx = value; } }
+		private float position;
+		public float Position { get { return position; } set { position = value; } }
 
 		private Rectangle _sourceRect, drawRect;
 
@@ -127,7 +127,7 @@ namespace Flou.Buildgame {
 			if ( !ShapesDone ) {
 				if ( shapeList.Count == 0 ) {
 					var order = new List<int>();
-					for ( int i = 1; i <= 7; i++ )
+					for ( int i = 1; i <= shapes.Count; i++ )
 						order.Add(i);
 
 					while ( order.Count > 0 ) {

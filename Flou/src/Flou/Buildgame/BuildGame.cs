@@ -12,7 +12,7 @@ namespace Flou.Buildgame
     {
         public bool InfinitePlay = true;
         public int Amount = 0;
-        private float[] sizedif = new float[] { 0.64f, 0.46f, 0.72f, 0.62f, 0.61f, 0.57f, 0.61f };
+        private float[] beltScale = new float[] { 0.64f, 0.46f, 0.72f, 0.62f, 0.61f, 0.57f, 0.61f };
         private Rectangle closeTut = new Rectangle(714, 27, 50, 50);
 
         private List<Vector2> touchHistory;
@@ -35,7 +35,7 @@ namespace Flou.Buildgame
         private System.Random rnd;
         private bool firstShape = false;
 
-        private int opened = 0;
+        private int completedShapes = 0;
 
         private int failTimer = 0;
         private float failCount = 0;
@@ -111,7 +111,7 @@ namespace Flou.Buildgame
         {
         }
 
-        private void createShapeList(int shapeAmount)
+        private void setShapeAmount(int shapeAmount)
         {
             belt.ShapeAmount = shapeAmount;
         }
@@ -135,13 +135,13 @@ namespace Flou.Buildgame
             screen.Begin();
             _leavinGame = false;
 
-            opened = 0;
+            completedShapes = 0;
 
             failTimer = 0;
             failCount = 0;
 
-            if (InfinitePlay) createShapeList(999999);
-            else createShapeList(Amount);
+            if (InfinitePlay) setShapeAmount(999999);
+            else setShapeAmount(Amount);
 
             belt.Begin();
             fadeNextIn = 1;
@@ -189,22 +189,22 @@ namespace Flou.Buildgame
 
             particle = new Texture2D(Graphics.GraphicsDevice, 10, 10);
 
-            uint[] white = new uint[100];
-            for (int a = 0; a < 100; a++) white[a] = 0x1000ff00;
-            particle.SetData(white);
+            uint[] particlePixels = new uint[100];
+            for (int a = 0; a < 100; a++) particlePixels[a] = 0x1000ff00;
+            particle.SetData(particlePixels);
 
             textureMap.Add(ParticleEngine.Type.DEFAULT, particle);
 
-            hitsi = new Texture2D(Graphics.GraphicsDevice, 4, 4);
-            uint[] white2 = new uint[4 * 4];
-            for (int a = 0; a < 4 * 4; a++) white2[a] = 0xffffffff;
-            hitsi.SetData(white2);
-            textureMap.Add(ParticleEngine.Type.RAINBOW, hitsi);
+            rainbowParticle = new Texture2D(Graphics.GraphicsDevice, 4, 4);
+            uint[] rainbowPixels = new uint[4 * 4];
+            for (int a = 0; a < 4 * 4; a++) rainbowPixels[a] = 0xffffffff;
+            rainbowParticle.SetData(rainbowPixels);
+            textureMap.Add(ParticleEngine.Type.RAINBOW, rainbowParticle);
 
             _particleEngine.initialize(textureMap);
         }
         private Belt belt;
-        private Texture2D hitsi;
+        private Texture2D rainbowParticle;
         private DrawScreen screen;
 
         public override void Update(GameTime gameTime)
@@ -249,42 +249,42 @@ namespace Flou.Buildgame
             }
             else if (touchHistory.Count > 0 && belt.ShapeInPosition && delay == 0 && failCount <= 100)
             {
-                float linesUsedAmount = 0;
-                int[] counters = new int[targetShape.Count];
-                for (int a = 0; a < targetShape.Count; a++) counters[a] = 0;
+                float offLineDistance = 0;
+                int[] pointsPerEdge = new int[targetShape.Count];
+                for (int a = 0; a < targetShape.Count; a++) pointsPerEdge[a] = 0;
                 for (int a = 0; a < touchHistory.Count; a++)
                 {
                     float distance = 999999;
-                    int distanceIndex = -1;
+                    int nearestEdge = -1;
                     Vector2 point = touchHistory[a];
                     for (int b = 0; b < targetShape.Count; b++)
                     {
                         Vector2 p1 = (targetShape[b]) + screen.shapePosition - screen.shapeOrigin;
                         Vector2 p2 = (targetShape[(b + 1) % targetShape.Count]) + screen.shapePosition - screen.shapeOrigin;
                         float pointLineDist = Math.Abs(calculatePointToLineDistance(point, p1, p2));
-                        if (pointLineDist < distance) { distance = pointLineDist; distanceIndex = b; }
+                        if (pointLineDist < distance) { distance = pointLineDist; nearestEdge = b; }
                         if (a > 0)
                         {
-                            Vector2 sctouch = -(screen.shapePosition - screen.shapeOrigin) + point;
-                            Vector2 sctouchold = -(screen.shapePosition - screen.shapeOrigin) + touchHistory[a - 1];
-                            sctouch = (belt.shapePosition) + sctouch * sizedif[screen.currentShape.Value - 1];
-                            sctouchold = (belt.shapePosition) + sctouchold * sizedif[screen.currentShape.Value - 1];
-                            var dif = (sctouch - sctouchold).Length();
-                            _particleEngine.spawn(sctouchold, sctouch, (int)(dif / 2), 3, 6, 5, -2, -0.4, 4, 4, ParticleEngine.Type.RAINBOW, false, ((float)a / (float)touchHistory.Count) * (float)80);
+                            Vector2 beltPoint = -(screen.shapePosition - screen.shapeOrigin) + point;
+                            Vector2 previousBeltPoint = -(screen.shapePosition - screen.shapeOrigin) + touchHistory[a - 1];
+                            beltPoint = (belt.shapePosition) + beltPoint * beltScale[screen.currentShape.Value - 1];
+                            previousBeltPoint = (belt.shapePosition) + previousBeltPoint * beltScale[screen.currentShape.Value - 1];
+                            var dif = (beltPoint - previousBeltPoint).Length();
+                            _particleEngine.spawn(previousBeltPoint, beltPoint, (int)(dif / 2), 3, 6, 5, -2, -0.4, 4, 4, ParticleEngine.Type.RAINBOW, false, (float)a / touchHistory.Count * 80);
                             delay = 100;
                         }
                     }
-                    counters[distanceIndex]++;
-                    linesUsedAmount += distance > (Level == null ? 10 : 18) ? distance : 0;
+                    pointsPerEdge[nearestEdge]++;
+                    offLineDistance += distance > (Level == null ? 10 : 18) ? distance : 0;
                 }
                 bool goodshape = true;
                 for (int a = 0; a < targetShape.Count; a++)
                 {
-                    goodshape &= counters[a] > 0;
+                    goodshape &= pointsPerEdge[a] > 0;
                 }
-                goodshape = linesUsedAmount / touchHistory.Count < 20 ? goodshape : false;
-                TotalScore += (int)((20 - (goodshape ? Math.Min(20, linesUsedAmount / (touchHistory.Count * 2)) : 20)) * 50);
-                failCount += goodshape ? Math.Min(20, linesUsedAmount / touchHistory.Count * 2) : 20;
+                goodshape = offLineDistance / touchHistory.Count < 20 ? goodshape : false;
+                TotalScore += (int)((20 - (goodshape ? Math.Min(20, offLineDistance / (touchHistory.Count * 2)) : 20)) * 50);
+                failCount += goodshape ? Math.Min(20, offLineDistance / touchHistory.Count * 2) : 20;
                 touchHistory.Clear();
                 _particleEngine.halt(false);
 
@@ -295,7 +295,7 @@ namespace Flou.Buildgame
 
                     failTimer = 0;
                     fadeNextIn = 1.0001f;
-                    opened++;
+                    completedShapes++;
                 }
                 else
                 {
@@ -339,7 +339,7 @@ namespace Flou.Buildgame
                             if (runaway < 30)
                             {
                                 gas.flouPos.X -= 14;
-                                screen.buildProcedure = (1 - ((float)runaway / 30));
+                                screen.unfoldProgress = (1 - ((float)runaway / 30));
                             }
                             else if (runaway >= 40f)
                             {
@@ -383,10 +383,10 @@ namespace Flou.Buildgame
             float p2y = p2.Y;
             double deltaA = (pointx - p1x) * (p2x - p1x) + (pointy - p1y) * (p2y - p1y);
             double deltaB = (p2x - p1x) * (p2x - p1x) + (p2y - p1y) * (p2y - p1y);
-            double dist = deltaA / deltaB;
+            double segmentFraction = deltaA / deltaB;
 
-            double xx = p1x + dist * (p2x - p1x);
-            double yy = p1y + dist * (p2y - p1y);
+            double xx = p1x + segmentFraction * (p2x - p1x);
+            double yy = p1y + segmentFraction * (p2y - p1y);
 
 
             double mag = ((p1y - pointy) * (p2x - p1x) - (p1x - pointx) * (p2y - p1y)) / deltaB;
@@ -396,7 +396,7 @@ namespace Flou.Buildgame
             double y = yy;
             float length = 0;
 
-            if (dist >= 0 && dist <= 1)
+            if (segmentFraction >= 0 && segmentFraction <= 1)
             {
                 length = crossDist;
             }

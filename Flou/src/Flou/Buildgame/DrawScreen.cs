@@ -1,7 +1,7 @@
 /*
  * Animates a drawing board that hangs from a two-segment arm, swings open into place, and then
  * shows one outline shape on its surface. Begin starts the unfold, and each Update moves
- * buildProcedure toward 1 and derives every rotation and position from it. Arm2 is chained to the
+ * unfoldProgress toward 1 and derives every rotation and position from it. Arm2 is chained to the
  * tip of arm1, and the screen is chained to the tip of arm2. Callers set currentShape and
  * failTimer directly, and Draw reads them. LoadContent must run before Update or Draw.
  */
@@ -49,7 +49,7 @@ namespace Flou.Buildgame
         /// Unfold progress, where 0 is fully folded and 1 is fully open. Update derives every
         /// rotation from this value.
         /// </summary>
-        public float buildProcedure = 0f;
+        public float unfoldProgress = 0f;
 
         bool starting = false;
 
@@ -82,7 +82,7 @@ namespace Flou.Buildgame
         {
             starting = true;
 
-            buildProcedure = 0f;
+            unfoldProgress = 0f;
             arm1Rot = -(float)Math.PI;
         }
 
@@ -145,10 +145,10 @@ namespace Flou.Buildgame
             {
                 // The unfold takes about 25 updates (25 × 0.04 = 1). Any float overshoot is
                 // clamped to exactly 1, which ends the animation.
-                buildProcedure += 0.04f;
-                if (buildProcedure > 1)
+                unfoldProgress += 0.04f;
+                if (unfoldProgress > 1)
                 {
-                    buildProcedure = 1;
+                    unfoldProgress = 1;
                     starting = false;
                 }
             }
@@ -156,21 +156,21 @@ namespace Flou.Buildgame
 
             // At 0 the arm sits a quarter turn back (-π/2), and at 1 it reaches 0. For example,
             // 0.5 gives -π/4.
-            arm1Rot = (float)((1f - buildProcedure) * -Math.PI / 2f);
+            arm1Rot = (float)((1f - unfoldProgress) * -Math.PI / 2f);
 
             // Places arm2's pivot 125 px from arm1's pivot, at the arm angle plus 0.3 rad and 6 px
             // lower, so arm2 follows arm1's tip.
             arm2Pos.X = (float)(-Math.Sin(arm1Rot + 0.3)) * 125 + arm1Pos.X;
             arm2Pos.Y = (float)(Math.Cos(arm1Rot+0.3)) * 125 + arm1Pos.Y+6;
 
-            arm2Rot = (float)((1f - buildProcedure) * -Math.PI / 2f);
+            arm2Rot = (float)((1f - unfoldProgress) * -Math.PI / 2f);
 
             // The screen's pivot sits 118 px from arm2's pivot, at arm2Rot plus 0.15 rad.
             screenPos.X = (float)(Math.Cos(arm2Rot + 0.15)) * 118 + arm2Pos.X;
             screenPos.Y = (float)(Math.Sin(arm2Rot + 0.15)) * 118 + arm2Pos.Y + 6;
 
             // The screen makes a half turn, from -π when folded to 0 when open.
-            screenRot = (float)((1f - buildProcedure) * -Math.PI);
+            screenRot = (float)((1f - unfoldProgress) * -Math.PI);
 
             
             
@@ -189,7 +189,7 @@ namespace Flou.Buildgame
             {
                 // The shape is drawn unrotated and unscaled, centred by shapeOrigin.
                 spriteBatch.Draw(shapes[currentShape.Value-1], shapePosition, null, 
-                    (Math.Floor((double)(failTimer / 10)) % 2 == 0 ? Color.White : Color.Red), 0, shapeOrigin, 1f, SpriteEffects.None, 0f);
+                    ((failTimer / 10) % 2 == 0 ? Color.White : Color.Red), 0, shapeOrigin, 1f, SpriteEffects.None, 0f);
             }
         }
 

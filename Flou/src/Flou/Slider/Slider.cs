@@ -31,8 +31,8 @@ namespace Flou.Slider
         // Font we're going to use
         SpriteFont font;
 
-        // The texture for our slider
-        private Texture2D slider;
+        // The texture of one tile
+        private Texture2D tileTexture;
         private List<Texture2D> textures = new List<Texture2D>();
         private List<Vector2> positions = new List<Vector2>();
 
@@ -53,7 +53,7 @@ namespace Flou.Slider
                 {
                     grid[i, j] = i * 4 + j + 1;
                     // Create the texture
-                    slider = new Texture2D(device, squareWidth, squareHeight);
+                    tileTexture = new Texture2D(device, squareWidth, squareHeight);
 
                     // Create an array of data to store the texture
                     int[] data = new int[squareHeight * squareWidth];
@@ -65,8 +65,8 @@ namespace Flou.Slider
                     texture.GetData(0, square, data, 0, squareWidth * squareHeight);
 
                     // Set the texture data.
-                    slider.SetData(data);
-                    textures.Add(slider);
+                    tileTexture.SetData(data);
+                    textures.Add(tileTexture);
                     positions.Add(new Vector2(j * squareWidth, i * squareHeight));
                 }
             
@@ -94,30 +94,30 @@ namespace Flou.Slider
             Random rand = new Random(seed);
             
             // Create a list of our possible positions
-            List<int> rPos = new List<int>();
+            List<int> remainingTiles = new List<int>();
             for (int i = 0; i < 16; i++)
-                rPos.Add(i + 1);
+                remainingTiles.Add(i + 1);
 
             // Parse all possible values
             for (int i = 0; i < 4; i++)
                 for (int j = 0; j < 4; j++)
                 {
                     // Generate a random number associated with a grid spot.
-                    int nRandom = rand.Next() % rPos.Count;
+                    int pick = rand.Next() % remainingTiles.Count;
                     // Store this grid spot
-                    grid[i, j] = rPos[nRandom];
+                    grid[i, j] = remainingTiles[pick];
 
                     // Set the correct locations
                     positions[grid[i, j] - 1] = new Vector2(j * squareWidth, i * squareHeight);
 
                     // Store empty location
-                    if (rPos[nRandom] == 16)
+                    if (remainingTiles[pick] == 16)
                     {
                         free.X = j;
                         free.Y = i;
                     }
                     // Delete this position
-                    rPos.RemoveAt(nRandom);
+                    remainingTiles.RemoveAt(pick);
                 }
 
             // Half of all orders cannot be solved: their parity differs from the gap's distance to its home.
