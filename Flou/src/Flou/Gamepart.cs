@@ -140,9 +140,7 @@ namespace Flou
                     Quit();
                 }
 
-                // The cast types the variable as ResetScreen so the ScoreScreen can be assigned to
-                // it.
-                var currentScreen = (ResetScreen)_resetScreen;
+                var currentScreen = _resetScreen;
                 if (ShowPointScreen)
                 {
                     currentScreen = _scoreScreen;
@@ -226,7 +224,7 @@ namespace Flou
         private bool _isErrorMessageVisible;
         private float _loadingRotation;
 
-        private Texture2D _submitHighScore;
+        private Texture2D _submitHighScoreTexture;
 
         #endregion Variables
 
@@ -247,7 +245,7 @@ namespace Flou
             _quitButtonRectangle = new Rectangle(80, 235, 145, 75);
 
             _font = Content.Load<SpriteFont>("Highscore//scoreFont");
-            _submitHighScore = Content.Load<Texture2D>("Highscore//submitscore");
+            _submitHighScoreTexture = Content.Load<Texture2D>("Highscore//submitscore");
             ResetScreenBg.Texture = Content.Load<Texture2D>("Highscore//ScoreScreenBg");
             _textColor = Color.White;
 
@@ -331,11 +329,11 @@ namespace Flou
             var points = Gamepart.TotalScore;
             // The points are stored twice, as the number and as its string in Data.
             var score = new global::Mogade.Score { Data = points.ToString(), Dated = DateTime.Now, Points = points, UserName = username };
-            global::Mogade.WindowsPhone.IMogadeClient m;
+            global::Mogade.WindowsPhone.IMogadeClient client;
             // Ensures client is instantiated
             try
             {
-                m = MogadeConnection.GetInstance();
+                client = MogadeConnection.GetInstance();
             }
             catch
             {
@@ -348,42 +346,42 @@ namespace Flou
 
             // The client goes at index 0 and the score at index 1; SaveHighscore reads them back
             // in that order.
-            object[] h = { m, score };
+            object[] clientAndScore = { client, score };
             // Queued on the thread pool so the network call runs off the game loop.
-            ThreadPool.QueueUserWorkItem(SaveHighscore, h);
+            ThreadPool.QueueUserWorkItem(SaveHighscore, clientAndScore);
         }
 
         private void SaveHighscore(object state)
         {
             var score = (global::Mogade.Score)((object[])state)[1];
-            var c = (global::Mogade.WindowsPhone.IMogadeClient)((object[])state)[0];
+            var client = (global::Mogade.WindowsPhone.IMogadeClient)((object[])state)[0];
 
             // Each supported GameType maps to its own leaderboard key; any other type throws
             // instead of saving.
             switch (GameType)
             {
                 case GameType.Runner:
-                    c.SaveScore(MogadeConnection.FlowLeaderBoardKey, score, ScoreResponseHandler);
+                    client.SaveScore(MogadeConnection.FlowLeaderBoardKey, score, ScoreResponseHandler);
                     break;
                 case GameType.Asteroid:
-                    c.SaveScore(MogadeConnection.AsteroidLeaderBoardKey, score, ScoreResponseHandler);
+                    client.SaveScore(MogadeConnection.AsteroidLeaderBoardKey, score, ScoreResponseHandler);
                     break;
                 case GameType.Build:
-                    c.SaveScore(MogadeConnection.BuildLeaderBoardKey, score, ScoreResponseHandler);
+                    client.SaveScore(MogadeConnection.BuildLeaderBoardKey, score, ScoreResponseHandler);
                     break;
                 default:
                     throw new ArgumentOutOfRangeException();
             };
         }
 
-        private void ScoreResponseHandler(global::Mogade.Response<global::Mogade.SavedScore> r)
+        private void ScoreResponseHandler(global::Mogade.Response<global::Mogade.SavedScore> response)
         {
             // Clearing the flag re-enables the submit area and hides the loading icon, whatever
             // the result.
             _submittingHighscore = false;
-            if (r != null && r.Success == true)
+            if (response != null && response.Success == true)
             {
-                Game.GotoMainMenuAndShowLeaderboard(r.Data, GameType);
+                Game.GotoMainMenuAndShowLeaderboard(response.Data, GameType);
             }
             else
             {
@@ -405,7 +403,7 @@ namespace Flou
             // own sprite batch.
             base.Draw(spriteBatch, gameTime);
             spriteBatch.Begin();
-            spriteBatch.Draw(_submitHighScore, SubmitHighscoreButtonPosition, Color.White);
+            spriteBatch.Draw(_submitHighScoreTexture, SubmitHighscoreButtonPosition, Color.White);
             spriteBatch.DrawString(_font, points, drawPosition, _textColor);
 
             if(_isErrorMessageVisible)

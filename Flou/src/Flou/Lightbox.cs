@@ -83,10 +83,10 @@ namespace Flou
                 {
                     color.A = (byte)(255 * _scale);
                 }
-                var defaultScaleOrigin = new Vector2(Texture.Width/2, Texture.Height/2);
+                var origin = new Vector2(Texture.Width/2, Texture.Height/2);
                 if (_useUserOrigin)
-                    defaultScaleOrigin = ScaleOrigin;
-                spriteBatch.Draw(Texture, Vector2.Add(Position, defaultScaleOrigin), null, color, 0, defaultScaleOrigin,
+                    origin = ScaleOrigin;
+                spriteBatch.Draw(Texture, Vector2.Add(Position, origin), null, color, 0, origin,
                                  _scale, spriteEffect, 0);
             }
         }

@@ -104,29 +104,29 @@ namespace Flou
         /// <summary>
         ///  Setzt ein Level als gelöst.
         /// </summary>
-        /// <param name="value">Level-ID</param>
+        /// <param name="levelId">Level-ID</param>
         /// <param name="stars">Anzahl Sterne</param>
-        public void PassLevel(int value, int stars)
+        public void PassLevel(int levelId, int stars)
         {
 
-            var l = LevelProvider.GetLevel(value);
+            var level = LevelProvider.GetLevel(levelId);
            
-            while(Stars.Count <= l.Id)
+            while(Stars.Count <= level.Id)
             {
                 Stars.Add(0);
             }
-            if(Stars[l.Id]<stars)
-                Stars[l.Id] = stars;
+            if(Stars[level.Id]<stars)
+                Stars[level.Id] = stars;
            
-            if(l.NextLevelIds != null)
-            foreach (var id in l.NextLevelIds)
+            if(level.NextLevelIds != null)
+            foreach (var id in level.NextLevelIds)
                 if (!ActiveLevelIds.Contains(id))
                     ActiveLevelIds.Add(id);
 
-            if (!PassedLevelIds.Contains(value))
-                PassedLevelIds.Add(value);
+            if (!PassedLevelIds.Contains(levelId))
+                PassedLevelIds.Add(levelId);
 
-            CurrentLevelId = value;
+            CurrentLevelId = levelId;
         }
 
         /// <summary>
