@@ -19,7 +19,7 @@ namespace Flou.Tests
             GameHarness.Run(h =>
             {
                 var ui = ShowPanel(h);
-                Assert.True(Shows(h, ui, "_rockOnButton", 150, 170) && Shows(h, ui, "_fxOnTex", 150, 228) && Shows(h, ui, "_rightieButton", 150, 283));
+                Assert.True(Shows(h, ui, "_musicOnButton", 150, 170) && Shows(h, ui, "_fxOnTex", 150, 228) && Shows(h, ui, "_rightieButton", 150, 283));
 
                 h.Tap(150, 170);
                 h.Tap(150, 228);

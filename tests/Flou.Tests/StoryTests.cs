@@ -59,7 +59,7 @@ namespace Flou.Tests
                 var items = Items();
                 Assert.True(items[0].IsCompleted);
                 Assert.Equal(3, items[0].stars);
-                Assert.Equal(3, items[0]._starTex.CurrentFrame);
+                Assert.Equal(3, items[0].starAnimation.CurrentFrame);
                 foreach (var id in new[] { 1, 2 })
                 {
                     Assert.False(items[id].IsDisabled);

@@ -53,7 +53,7 @@ namespace Flou.MainMenu
 
         private Texture2D _background;
         private Texture2D _mutebutton;
-        private Texture2D _rockOnButton;
+        private Texture2D _musicOnButton;
         private Texture2D _fxOnTex;
         private Texture2D _fxOffTex;
         private Texture2D _rightieButton;
@@ -68,7 +68,7 @@ namespace Flou.MainMenu
         {
             _background = content.Load<Texture2D>("Configuration\\Configbg");
             _mutebutton = content.Load<Texture2D>("Configuration\\music-off");
-            _rockOnButton = content.Load<Texture2D>("Configuration\\music-on");
+            _musicOnButton = content.Load<Texture2D>("Configuration\\music-on");
             _fxOffTex = content.Load<Texture2D>("Configuration\\sound-off");
             _fxOnTex = content.Load<Texture2D>("Configuration\\sound-on");
             _fbButton = content.Load<Texture2D>("Configuration\\likefb");
@@ -93,7 +93,7 @@ namespace Flou.MainMenu
                 // Slide-in runs from -400 toward 0 along a quartic ease-in curve. Math.Min keeps X
                 // from passing 0, and the frame that finds X at 0 ends the movement.
                 if (_position.X < 0)
-                    _position.X = Math.Min(0, -400 + Quartic.EaseIn((float)_movementTime, 0, 400, 400));
+                    _position.X = Math.Min(0, -400 + Quartic.EaseIn((float)_movementTime, 0, 400, ShowMoveTime));
                 else
                     _ismoving = false;
 
@@ -165,7 +165,7 @@ namespace Flou.MainMenu
             }
             else
             {
-                spriteBatch.Draw(_rockOnButton, _position + MuteButtonPosition, Color.White);
+                spriteBatch.Draw(_musicOnButton, _position + MuteButtonPosition, Color.White);
             }
 
             if (Configuration.Current.SoundEffectsOn)

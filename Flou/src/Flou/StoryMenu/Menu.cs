@@ -20,7 +20,7 @@ namespace Flou.StoryMenu
 
     private float _deltaDistance;
     private TimeSpan? _deltaTime;
-    private Vector2? _previous;
+    private Vector2? _previousTouchPosition;
 
     private Vector2 _cameraPosition = new Vector2();
 
@@ -70,7 +70,7 @@ namespace Flou.StoryMenu
     //scrolling
     float _scrollSpeed = 0.0f;
     private float[] buffer = new float[4];
-    int key = 0;
+    int bufferIndex = 0;
 
     bool menuBuilt = false;
 
@@ -180,13 +180,13 @@ namespace Flou.StoryMenu
       }
       for (var i = 0; i < Playerdata.Current.Stars.Count; i++)
       {
-        var wasStar = _menuItems[i].stars;
+        var previousStars = _menuItems[i].stars;
         if (Playerdata.Current.Stars.Count > i) _menuItems[i].stars = Playerdata.Current.Stars[i];
-        for(var n = wasStar; n < _menuItems[i].stars; n++)
+        for(var n = previousStars; n < _menuItems[i].stars; n++)
         {
-          var startbgpos = _menuItems[i].Position + _menuItems[i].CameraPosition + _menuItems[i].starOff - new Vector2(_menuItems[i]._starTex.CurrentRectangle.Width/1.5f, _menuItems[i]._starTex.CurrentRectangle.Height/2f - 15f);
-          var endbgpos = startbgpos + new Vector2(71f, 0f);
-          _particle.spawn(startbgpos, endbgpos, 80, 5, 3, 10, -1, -1, 2.0, 2.0, ParticleEngine.Type.DEFAULT);
+          var sparkleStart = _menuItems[i].Position + _menuItems[i].CameraPosition + _menuItems[i].starOff - new Vector2(_menuItems[i].starAnimation.CurrentRectangle.Width/1.5f, _menuItems[i].starAnimation.CurrentRectangle.Height/2f - 15f);
+          var sparkleEnd = sparkleStart + new Vector2(71f, 0f);
+          _particle.spawn(sparkleStart, sparkleEnd, 80, 5, 3, 10, -1, -1, 2.0, 2.0, ParticleEngine.Type.DEFAULT);
         }
       }
       _menuItems[Playerdata.Current.CurrentLevelId].IsFlouPresent = true;
@@ -247,13 +247,13 @@ namespace Flou.StoryMenu
         }
         _deltaTime = null;
         _deltaDistance = 0;
-        _previous = null;
+        _previousTouchPosition = null;
       }
       else if (touchState.Count >= 1)
       {
-        if (_previous != null)
+        if (_previousTouchPosition != null)
         {
-          xDelta = (touchState[0].Position - _previous.Value).X;
+          xDelta = (touchState[0].Position - _previousTouchPosition.Value).X;
           _deltaDistance += xDelta;
           var bufferVal = 0.0f;
           for (var i = 0; i < this.buffer.Length; i++)
@@ -266,9 +266,9 @@ namespace Flou.StoryMenu
         {
           _deltaTime = new TimeSpan();
         }
-        this.buffer[key] = xDelta;
-        key = (key + 1) % this.buffer.Length;
-        _previous = touchState[0].Position;
+        this.buffer[bufferIndex] = xDelta;
+        bufferIndex = (bufferIndex + 1) % this.buffer.Length;
+        _previousTouchPosition = touchState[0].Position;
 
         _deltaTime = _deltaTime + gameTime.ElapsedGameTime;
       }
@@ -298,11 +298,10 @@ namespace Flou.StoryMenu
 
         foreach (var menuItem in _menuItems)
         {
-          var temp = menuItem;
-          temp.Update(gameTime, touch);
-          if (temp.IsSelected)
+          menuItem.Update(gameTime, touch);
+          if (menuItem.IsSelected)
           {
-            if (SelectedLevel != null && SelectedLevel.Id == temp.LevelId && temp.IsFlouPresent)
+            if (SelectedLevel != null && SelectedLevel.Id == menuItem.LevelId && menuItem.IsFlouPresent)
             {
               GameStage stage;
               switch (SelectedLevel.Gametype) {
@@ -320,13 +319,13 @@ namespace Flou.StoryMenu
               }
               Game.GotoGamePart(stage, Flou.Storymode.LevelProvider.GenerateLevel(SelectedLevel));
             }
-            SelectedLevel = Flou.Storymode.LevelProvider.GetLevel(temp.LevelId);
-            _selectedMenuItem = temp;
-            temp.IsFlouPresent = true;
+            SelectedLevel = Flou.Storymode.LevelProvider.GetLevel(menuItem.LevelId);
+            _selectedMenuItem = menuItem;
+            menuItem.IsFlouPresent = true;
           }
           else
           {
-            temp.IsFlouPresent = false;
+            menuItem.IsFlouPresent = false;
           }
         }
 
@@ -336,9 +335,8 @@ namespace Flou.StoryMenu
       {
         foreach (var menuItem in _menuItems)
         {
-          var temp = menuItem;
-          temp.CameraPosition = _cameraPosition;
-          temp.Update(gameTime, touch);
+          menuItem.CameraPosition = _cameraPosition;
+          menuItem.Update(gameTime, touch);
         }
       }
       

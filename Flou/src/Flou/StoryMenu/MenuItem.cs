@@ -30,7 +30,7 @@ namespace Flou.StoryMenu
         /// <summary>
         /// The stars texture showing the frame of the earned stars; made when starTex is set.
         /// </summary>
-        public Animation _starTex;
+        public Animation starAnimation;
 
         public MenuItem(int levelId, Texture2D texture)
         {
@@ -57,11 +57,11 @@ namespace Flou.StoryMenu
             set
             {
                 _starTexture = value;
-                _starTex = new Animation(value, StarFrames);
-                _starTex.FrameWidth = value.Width / StarFrames;
-                _starTex.FrameHeight = value.Height;
-                _starTex.LoopOptions = LoopOptions.NoPlayBack;
-                _starTex.Origin = new Vector2(_starTex.FrameWidth / 2f, _starTex.FrameHeight / 2f);
+                starAnimation = new Animation(value, StarFrames);
+                starAnimation.FrameWidth = value.Width / StarFrames;
+                starAnimation.FrameHeight = value.Height;
+                starAnimation.LoopOptions = LoopOptions.NoPlayBack;
+                starAnimation.Origin = new Vector2(starAnimation.FrameWidth / 2f, starAnimation.FrameHeight / 2f);
             }
         }
 
@@ -87,9 +87,9 @@ namespace Flou.StoryMenu
             spriteBatch.Draw(_texture, Rectangle, IsDisabled ? Color.Gray : Color.White);
             if (IsCompleted)
             {
-                _starTex.CurrentFrame = stars;
-                _starTex.Location = Position + CameraPosition + starOff;
-                _starTex.Draw(gameTime, spriteBatch);
+                starAnimation.CurrentFrame = stars;
+                starAnimation.Location = Position + CameraPosition + starOff;
+                starAnimation.Draw(gameTime, spriteBatch);
             }
         }
     }
